@@ -36,7 +36,7 @@ namespace AlsaVik
         /// Only the foreground colour chooses the prefix: Red with message "x" logs "ERROR : x",
         /// while Green logs "x" unchanged.
         /// </summary>
-        public static void WriteColor(string message, ConsoleColor fcolor, ConsoleColor bcolor)
+        public static void WriteColor(string message, ConsoleColor fcolor, ConsoleColor bcolor = ConsoleColor.Black)
         {
             Monitor.Enter(sLock);
             try

@@ -253,12 +253,12 @@ namespace AlsaVik
 
             if (Server == true)
             {
-                Socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.DontLinger, new LingerOption(true, 3));
+                Socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Linger, new LingerOption(true, 3));
                 UpdateFreq = SERVER_UPDATE_FREQ;
             }
             else
             {
-                Socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.DontLinger, new LingerOption(true, 3));
+                Socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Linger, new LingerOption(true, 3));
                 UpdateFreq = CLIENT_UPDATE_FREQ;
             }
 
