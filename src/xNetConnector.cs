@@ -385,7 +385,7 @@ namespace AlsaVik
 				Data = xCryptogram.Decrypt(Data, Client.DataIV, Client.DataKey);
 
 			xBitStream Bits = new xBitStream();
-			Bits.Write(Data, 0, Size);
+			Bits.Write(Data, 0, Data.Length);
 			Bits.Position = 0;
 
 			xNetwork.eOrder order = xNetwork.ReadOrder(Bits);
