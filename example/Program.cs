@@ -4,6 +4,10 @@
  * calls OnApplicationQuit at the end.
  *
  *   Example [address] [port] [--no-update-thread] [--crypt]
+ *   Example --master http://localhost:8080 EMAIL PASSWORD [--no-update-thread] [--crypt]
+ *
+ * With --master it first logs in to the master web server through xMasterClient (Login,
+ * GetAccount, GetGameServers, GetCharacters), then connects to the first game server listed.
  *
  * xGameConnector is the game's own component: its Reset turns UseCryptogram on with --crypt, and
  * its OnClose prints that the connection closed.
@@ -39,9 +43,39 @@ namespace Example
             component.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(component, null);
         }
 
+        // 마스터 서버 로그인, 첫번째 게임서버
+        private static xSysGameServer Login(string address, string email, string password)
+        {
+            xMasterClient master = new xMasterClient();
+            if (xHttpClient.URLDivide(address, out master.Host, out master.Port, out master.Uri) == false)
+                return null;
+
+            if (master.Login(email, password) == false || master.GetAccount() == false || master.GetGameServers() == false || master.GetCharacters() == false)
+                return null;
+
+            Console.WriteLine("account " + master.UserAccount.AccountID + " cash " + master.UserAccount.Cash);
+            foreach (xUserCharacter character in master.UserAccount.Characters.Values)
+                Console.WriteLine("character " + character.CharID + " " + character.CharName + " Lv." + character.Level);
+
+            xSysGameServer server = master.GameServers.Values.OrderBy(s => s.ServerID).FirstOrDefault();
+            if (server == null)
+                Console.Error.WriteLine("no game server");
+            else
+                Console.WriteLine("game server " + server.ServerID + " " + server.ServerName + " " + server.Address + ":" + server.Port);
+            return server;
+        }
+
         public static int Main(string[] args)
         {
             var positional = Array.FindAll(args, a => a.StartsWith("--") == false);
+            int master = Array.IndexOf(args, "--master");
+            xSysGameServer server = null;
+            if (master >= 0)
+            {
+                server = Login(args[master + 1], positional[1], positional[2]);
+                if (server == null)
+                    return 1;
+            }
             xGameConnector.Crypt = Array.IndexOf(args, "--crypt") >= 0;
 
             xGameConnector connector = new xGameConnector();
@@ -49,10 +83,18 @@ namespace Example
             SendMessage(connector, "Awake");
             SendMessage(connector, "Start");
 
-            if (positional.Length > 0)
-                connector.ServerAddress = positional[0];
-            if (positional.Length > 1)
-                connector.GamePort = ushort.Parse(positional[1]);
+            if (server != null)
+            {
+                connector.ServerAddress = server.Address;
+                connector.GamePort = server.Port;
+            }
+            else
+            {
+                if (positional.Length > 0)
+                    connector.ServerAddress = positional[0];
+                if (positional.Length > 1)
+                    connector.GamePort = ushort.Parse(positional[1]);
+            }
             if (Array.IndexOf(args, "--no-update-thread") >= 0)
                 connector.UseUpdateThread = false;
 
