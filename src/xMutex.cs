@@ -8,7 +8,7 @@ namespace AlsaVik
 
 		public xMutex(bool initiallyOwned)
 		{
-			Lock = !initiallyOwned;
+			Lock = initiallyOwned;
 		}
 
 		public bool WaitOne()

@@ -180,12 +180,13 @@ namespace AlsaVik
 				if (sThread == null)
 				{
 					sThread = new Thread(ThreadCheckTime);
+					sThread.IsBackground = true;
 					sThread.Start();
 				}
 
 				int thread_id = Thread.CurrentThread.ManagedThreadId;
 
-				xEntity.Lock(thread_id);
+				xEntity.Lock(sThreads);
 				try
 				{ 	
 					if (sThreads.ContainsKey(thread_id) == false)
@@ -196,7 +197,7 @@ namespace AlsaVik
 				}
 				finally
 				{
-					xEntity.Unlock(thread_id);
+					xEntity.Unlock(sThreads);
 				}
 
 				string layer = "";
