@@ -1,5 +1,6 @@
 using System;
 using System.Net.Sockets;
+using System.Threading;
 
 namespace AlsaVik
 {
@@ -90,13 +91,7 @@ namespace AlsaVik
         // 소켓을 닫고 종료 콜백을 한번 호출한다.
         public void OnDisconnect()
         {
-            Socket socket;
-            lock (m_recv_buffer)
-            {
-                socket = m_socket;
-                m_socket = null;
-            }
-
+            Socket socket = Interlocked.Exchange(ref m_socket, null);
             if (socket == null)
                 return;
 
