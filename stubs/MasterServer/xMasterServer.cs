@@ -46,7 +46,6 @@ namespace MasterServer
         public class xPack
         {
             public ulong PackID;
-            public uint MonsterInfoID;
             public List<uint[]> Items = new List<uint[]>(); // InfoID, Count
             public ulong Coin;
         }
@@ -57,7 +56,6 @@ namespace MasterServer
         private readonly xUserAccount m_account = new xUserAccount();
         private readonly xServer m_server = new xServer();
         private readonly Dictionary<ulong, xPack> m_packs = new Dictionary<ulong, xPack>();
-        private readonly List<string> m_logs = new List<string>();
         private ulong m_pack_id = 0;
         private ulong m_item_id = 70010;
         private string m_notice_time = xTime.GmtNow_ToString();
@@ -251,7 +249,6 @@ namespace MasterServer
                         return Reply(R.DBError);
                     return Reply(R.Success, m_notice_time, m_notice);
                 case "ZT4":
-                    m_logs.Add(form["g"]);
                     Console.WriteLine("LOG server " + form["f"] + ": " + form["g"]);
                     return Reply(R.Success);
                 case "ZT5":
@@ -319,7 +316,7 @@ namespace MasterServer
                     return Reply(R.Success);
                 case "EE":
                     {
-                        xPack pack = new xPack { PackID = ++m_pack_id, MonsterInfoID = uint.Parse(p["f"]), Coin = 50 };
+                        xPack pack = new xPack { PackID = ++m_pack_id, Coin = 50 };
                         pack.Items.Add(new uint[] { 90006, 1 });
                         pack.Items.Add(new uint[] { 20002, 1 });
                         m_packs[pack.PackID] = pack;
