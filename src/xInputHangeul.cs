@@ -36,7 +36,7 @@ namespace AlsaVik
         /// outside c_unicode_base..c_unicode_last through unchanged.
         /// </summary>
         private const int c_unicode_base = 0xAC00;
-        private const int c_unicode_last = 0xD79F;
+        private const int c_unicode_last = 0xD7A3;
 
         #endregion
 
@@ -389,10 +389,11 @@ namespace AlsaVik
 
                                 if (iMiddle3 == -1)
                                 {
-                                    int iLast2 = c_lasts.IndexOf(div_text[text_pos]);
+                                    int iLast2 = c_lasts.IndexOf(div_text[text_pos], 1);
 
                                     // The third character is neither a vowel nor a possible final
-                                    // (ㄸ, ㅃ, ㅉ or a non-Korean character). The syllable is
+                                    // (ㄸ, ㅃ, ㅉ, a space or a non-Korean character; the search
+                                    // starts past the space at index 0). The syllable is
                                     // completed with no final (iLast stays 0), and the rest is
                                     // composed again.
                                     if (iLast2 == -1)
@@ -414,9 +415,11 @@ namespace AlsaVik
                                                 if (iMiddle4 == -1)
                                                 {
                                                     // The fourth character is a consonant that the
-                                                    // finals table lacks, so the final stays and that
-                                                    // character goes to the recursion.
+                                                    // finals table lacks, so the final stays, the
+                                                    // syllable is complete and the cursor moves past
+                                                    // it, and that character goes to the recursion.
                                                     iLast = iLast2;
+                                                    m_input_stream_pos++;
                                                 }
                                                 else
                                                 {
@@ -498,7 +501,7 @@ namespace AlsaVik
 
                                         if (text_len > text_pos)
                                         {
-                                            int iLast2 = c_lasts.IndexOf(div_text[text_pos]);
+                                            int iLast2 = c_lasts.IndexOf(div_text[text_pos], 1);
 
                                             if (iLast2 == -1)
                                             {
@@ -519,6 +522,7 @@ namespace AlsaVik
                                                         if (iMiddle4 == -1)
                                                         {
                                                             iLast = iLast2;
+                                                            m_input_stream_pos++;
                                                         }
                                                         else
                                                         {
