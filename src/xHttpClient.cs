@@ -151,8 +151,11 @@ namespace AlsaVik
 
                 return Request(host, port, Method, uri, Params);
             }
-            catch { }
-            return "";
+            catch (Exception ex)
+            {
+                Error(ex.ToString());
+            }
+            return null;
         }
 
         public static string Request(string Host, ushort Port, string Method, string Uri, NameValueCollection Params)
@@ -173,8 +176,10 @@ namespace AlsaVik
                 sw.Flush();
 
                 stream.ReadTimeout = RECV_TIMEOUT;
-                Byte[] recvByte = new byte[MAX_PACKET_SIZE];
-                readBytes = stream.Read(recvByte, 0, MAX_PACKET_SIZE);
+                MemoryStream recvStream = new MemoryStream();
+                stream.CopyTo(recvStream);
+                Byte[] recvByte = recvStream.ToArray();
+                readBytes = recvByte.Length;
                 stream.Close();
                 client.Close();
 
@@ -191,10 +196,24 @@ namespace AlsaVik
                 if (readBytes > 0)
                 {
                     string recvString = Encoding.UTF8.GetString(recvByte, 0, readBytes);
-                    string[] header = recvString.Split(HeaderSplitor, StringSplitOptions.None);
+                    string[] header = recvString.Split(HeaderSplitor, 2, StringSplitOptions.None);
 
                     if (header[0].Contains("Transfer-Encoding: chunked"))
-                        recvData = header[1].Split(ChunkSplitor, StringSplitOptions.None)[1];
+                    {
+                        // 덩어리마다 길이 (16진수) 줄, 그 길이의 바이트, 줄바꿈. 길이 0 이면 끝
+                        MemoryStream body = new MemoryStream();
+                        int pos = Encoding.UTF8.GetByteCount(header[0]) + HeaderSplitor[0].Length;
+                        while (true)
+                        {
+                            int eol = Array.IndexOf(recvByte, (byte)'\r', pos);
+                            int size = Convert.ToInt32(Encoding.ASCII.GetString(recvByte, pos, eol - pos), 16);
+                            if (size == 0)
+                                break;
+                            body.Write(recvByte, eol + ChunkSplitor[0].Length, size);
+                            pos = eol + ChunkSplitor[0].Length + size + ChunkSplitor[0].Length;
+                        }
+                        recvData = Encoding.UTF8.GetString(body.ToArray());
+                    }
                     else
                         recvData = header[1];
                 }
@@ -265,6 +284,8 @@ namespace AlsaVik
             }
             catch(Exception ex)
             {
+                if (TcpClient != null)
+                    TcpClient.Close();
                 Error(ex.ToString());
             }
             return false;
@@ -278,13 +299,17 @@ namespace AlsaVik
                 {
                     var networkStream = TcpClient.GetStream();
                     ushort readLength = (ushort)networkStream.EndRead(result);
+                    MemoryStream recvStream = new MemoryStream();
+                    recvStream.Write(RecvBuffer, 0, readLength);
+                    networkStream.ReadTimeout = RECV_TIMEOUT;
+                    networkStream.CopyTo(recvStream);
                     networkStream.Close();
                     TcpClient.Close();
 
                     if (readLength > 0)
                     {
-                        string recvString = Encoding.UTF8.GetString(RecvBuffer, 0, readLength);
-                        RecvData = recvString.Split(HeaderSplitor, StringSplitOptions.None);
+                        string recvString = Encoding.UTF8.GetString(recvStream.ToArray());
+                        RecvData = recvString.Split(HeaderSplitor, 2, StringSplitOptions.None);
                         if (RecvData.Length == 2)
                         {
                             if (EventRecv != null)
@@ -296,7 +321,9 @@ namespace AlsaVik
             }
             catch { }
             
-            RecvData = null;
+            if (TcpClient != null)
+                TcpClient.Close();
+            RecvData = new string[0];
             if (EventRecv != null)
                 EventRecv("");
         }
