@@ -914,7 +914,10 @@ namespace AlsaVik
           ActiveChar.Inven.TryGetValue(arrSlot, out Item); // 가지고 있는 아이템 획득
           if (Item == null)
             throw new Exception(RecvData);
-          ActiveChar.Inven.Remove(arrSlot);
+          if (ItemCount > 0)
+            Item.Count = (uint)ItemCount; // 슬롯에 남은 개수
+          else
+            ActiveChar.Inven.Remove(arrSlot);
           return true;
         }
       }

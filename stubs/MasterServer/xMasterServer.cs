@@ -349,9 +349,13 @@ namespace MasterServer
                 case "ED":
                     {
                         xUserItem item;
-                        if (c.Inven.Remove(ushort.Parse(p["e"]), out item) == false)
+                        if (c.Inven.TryGetValue(ushort.Parse(p["e"]), out item) == false)
                             return Reply(R.NotFoundItem);
-                        ulong price = 10ul * item.Count;
+                        uint count = Math.Min(uint.Parse(p["f"]), item.Count);
+                        item.Count -= count;
+                        if (item.Count == 0)
+                            c.Inven.Remove(item.Slot);
+                        ulong price = 10ul * count;
                         c.Coin += price;
                         return Reply(R.Success, c.Coin, price, item.Count, item.Slot);
                     }
