@@ -13,11 +13,11 @@ namespace AlsaVik
 
 		public bool WaitOne()
 		{
-			while (Lock == true)
-				Thread.Sleep(0);
-
 			lock(this)
             { 
+				while (Lock == true)
+					Monitor.Wait(this);
+
                 Lock = true;
             }
 
@@ -29,6 +29,7 @@ namespace AlsaVik
             lock(this)
             { 
                 Lock = false;
+                Monitor.Pulse(this);
             }
 		}
 	}

@@ -1,7 +1,7 @@
 /*
  * Reads the memory, start time, processor time and thread count of a process, using the current
  * process when none is passed. That process is looked up once, when the type is first used, and
- * every call reuses it.
+ * every call reuses it; the memory and thread count are refreshed on each call.
  */
 using System;
 using System.Diagnostics;
@@ -15,6 +15,7 @@ namespace AlsaVik
         public static long GetMemory(Process process = null)
         {
             if (null == process) process = s_current_process;
+            process.Refresh();
             return process.WorkingSet64;
         }
 
@@ -33,6 +34,7 @@ namespace AlsaVik
         public static int ThreadCount(Process process = null)
         {
             if (null == process) process = s_current_process;
+            process.Refresh();
             return process.Threads.Count;
         }
     }

@@ -177,11 +177,14 @@ namespace AlsaVik
 		{ 
 			try
 			{
-				if (sThread == null)
+				lock (sThreads)
 				{
-					sThread = new Thread(ThreadCheckTime);
-					sThread.IsBackground = true;
-					sThread.Start();
+					if (sThread == null)
+					{
+						sThread = new Thread(ThreadCheckTime);
+						sThread.IsBackground = true;
+						sThread.Start();
+					}
 				}
 
 				int thread_id = Thread.CurrentThread.ManagedThreadId;

@@ -103,6 +103,7 @@ namespace AlsaVik
         /// one. With Exp 2000, entries 0 and 1144 pass and 2264 stops the loop, giving level 2. Exp
         /// 0 gives level 1 because the first entry is 0. For values 1 to 59 the setter writes
         /// ExpList[value - 1] into Exp: value 2 writes 1144, which the getter maps back to 2.
+        /// Value 0 writes 0, the lowest level.
         /// </summary>
         public byte Level
         {
@@ -118,7 +119,7 @@ namespace AlsaVik
             }
             set
             {
-                if (0 < value && value < ExpList.Length) Exp = ExpList[value - 1];
+                if (value < ExpList.Length) Exp = ExpList[Math.Max(value - 1, 0)];
                 else Exp = ExpList[ExpList.Length - 1];
             }
         }
