@@ -113,6 +113,11 @@ namespace AlsaVik.Tests
             Assert.Equal("가나", Type("ㄱㅏㄴㅏ").InputStream);
             Assert.Equal("괜찮", Type("ㄱㅗㅐㄴㅊㅏㄴㅎ").InputStream);
             Assert.Equal("A가", Type("Aㄱㅏ").InputStream);
+
+            // 끝난 글자 뒤의 받침이 될 수 없는 글자, 공백
+            Assert.Equal("한Aㄱ", Type("ㅎㅏㄴAㄱ").InputStream);
+            Assert.Equal("관따", Type("ㄱㅗㅏㄴㄸㅏ").InputStream);
+            Assert.Equal("가 ㄴ", Type("ㄱㅏ ㄴ").InputStream);
         }
 
         [Fact]
@@ -305,13 +310,13 @@ namespace AlsaVik.Tests
             character.Level = 59;
             Assert.Equal(59, character.Level);
             character.Level = 0;
-            Assert.Equal(60, character.Level);
+            Assert.Equal(1, character.Level);
 
             character.Class = 2;
             character.Inven[0] = new xUserItem();
             character.Reset();
             Assert.Equal((0ul, "Unknown", (byte)0), (character.CharID, character.CharName, character.Class));
-            Assert.Equal(60, character.Level);
+            Assert.Equal(1, character.Level);
             Assert.Single(character.Inven);
         }
 
@@ -459,6 +464,26 @@ namespace AlsaVik.Tests
             Assert.False(waiting.Wait(100));
             owned.ReleaseMutex();
             Assert.True(waiting.Wait(2000));
+
+            // 여러 스레드가 함께 기다려도 한번에 하나만 들어간다.
+            int inside = 0;
+            bool overlap = false;
+            Thread[] threads = Enumerable.Range(0, 8).Select(_ => new Thread(() =>
+            {
+                for (int i = 0; i < 20000; ++i)
+                {
+                    mutex.WaitOne();
+                    if (Interlocked.Increment(ref inside) > 1)
+                        overlap = true;
+                    Thread.SpinWait(10);
+                    Interlocked.Decrement(ref inside);
+                    mutex.ReleaseMutex();
+                }
+            })).ToArray();
+            mutex.ReleaseMutex();
+            Array.ForEach(threads, t => t.Start());
+            Array.ForEach(threads, t => t.Join());
+            Assert.False(overlap);
         }
 
         [Fact]
@@ -467,7 +492,12 @@ namespace AlsaVik.Tests
             Assert.True(xProcess.GetMemory() > 0);
             Assert.True(xProcess.StartTime() <= DateTime.Now);
             Assert.True(xProcess.TotalTime() > TimeSpan.Zero);
-            Assert.True(xProcess.ThreadCount() > 0);
+            int threads = xProcess.ThreadCount();
+            ManualResetEvent stop = new ManualResetEvent(false);
+            for (int i = 0; i < 8; ++i)
+                new Thread(() => stop.WaitOne()) { IsBackground = true }.Start();
+            Assert.True(xProcess.ThreadCount() >= threads + 4);
+            stop.Set();
         }
 
         [Fact]

@@ -120,7 +120,10 @@ namespace AlsaVik.Tests
             Assert.False(master.DropItemPacks.ContainsKey(pack));
             Assert.False(master.PickupItem(pack));
 
-            Assert.True(master.SellItem(1, 5));
+            Assert.True(master.SellItem(1, 2));
+            Assert.Equal(1270ul, alsa.Coin);
+            Assert.Equal(3u, alsa.Inven[1].Count);
+            Assert.True(master.SellItem(1, 3));
             Assert.Equal(1300ul, alsa.Coin);
             Assert.False(alsa.Inven.ContainsKey(1));
             Assert.False(master.SellItem(1, 5));
@@ -186,8 +189,10 @@ namespace AlsaVik.Tests
                     while (request.Contains("\r\n\r\n") == false || request.Length - request.IndexOf("\r\n\r\n") - 4 < ContentLength(request))
                         request += Encoding.UTF8.GetString(buffer, 0, client.Receive(buffer));
 
+                    string half = body.Substring(0, body.Length / 2), rest = body.Substring(body.Length / 2);
                     string reply = chunked
-                        ? "HTTP/1.1 200 OK\r\nTransfer-Encoding: chunked\r\n\r\n" + Encoding.UTF8.GetByteCount(body).ToString("x") + "\r\n" + body + "\r\n0\r\n\r\n"
+                        ? "HTTP/1.1 200 OK\r\nTransfer-Encoding: chunked\r\n\r\n" + Encoding.UTF8.GetByteCount(half).ToString("x") + "\r\n" + half + "\r\n"
+                            + Encoding.UTF8.GetByteCount(rest).ToString("x") + "\r\n" + rest + "\r\n0\r\n\r\n"
                         : "HTTP/1.1 200 OK\r\nContent-Length: " + Encoding.UTF8.GetByteCount(body) + "\r\n\r\n" + body;
                     client.Send(Encoding.UTF8.GetBytes(reply));
                     return request;
@@ -232,6 +237,13 @@ namespace AlsaVik.Tests
 
             Assert.Equal(2, xHttpClient.RequestSpeed.Count);
             Assert.Equal((first + xHttpClient.RequestSpeed.Last) / 2, xHttpClient.RequestSpeed.Avg, 9);
+
+            // 버퍼보다 긴 본문, 빈 줄이 든 본문
+            string big = "1;" + new string('x', xHttpClient.MAX_PACKET_SIZE * 2);
+            request = Serve(listener, big);
+            Assert.Equal(big, xHttpClient.Request(Address(listener), "GET", values));
+            request = Serve(listener, "1;a\r\n\r\nb", true);
+            Assert.Equal("1;a\r\n\r\nb", xHttpClient.Request(Address(listener), "GET", values));
             listener.Stop();
         }
 
@@ -241,10 +253,11 @@ namespace AlsaVik.Tests
             TcpListener listener = Listen();
             string received = null;
             ManualResetEvent done = new ManualResetEvent(false);
-            Task<string> request = Serve(listener, "1;async");
+            string body = "1;async\r\n\r\n" + new string('x', xHttpClient.MAX_PACKET_SIZE * 2);
+            Task<string> request = Serve(listener, body);
             Assert.True(new xHttpClient().RequestAsync(Address(listener), "POST", new NameValueCollection { { "a", "1" } }, data => { received = data; done.Set(); }));
             Assert.True(done.WaitOne(5000));
-            Assert.Equal("1;async", received);
+            Assert.Equal(body, received);
 
             request = Serve(listener, "1;unity");
             System.Collections.IEnumerator coroutine = new xHttpClient().RequestUnity3D(Address(listener), "GET", "x=1");
@@ -253,6 +266,13 @@ namespace AlsaVik.Tests
                 Thread.Sleep(10);
             Assert.True(frames < 500);
             Assert.StartsWith("GET /web/page.php?x=1 HTTP/1.1", request.Result);
+
+            // 응답 없이 닫히면 코루틴도 끝난다.
+            Task.Run(() => listener.AcceptSocket().Close());
+            coroutine = new xHttpClient().RequestUnity3D(Address(listener), "GET", "x=1");
+            for (frames = 0; coroutine.MoveNext() && frames < 500; ++frames)
+                Thread.Sleep(10);
+            Assert.True(frames < 500);
             listener.Stop();
         }
 
