@@ -24,7 +24,7 @@ namespace AlsaVik
         public const ushort MAX_PORT = 65535;
 
         // 계정 아이디 (8byte)
-        public const ulong MAX_ACCOUNT_ID = 18446744073709551615;
+        public const ulong MAX_ACCOUNT_ID = ulong.MaxValue;
 
         // 스킬 대상 제한 수
         public const byte MAX_ACTOR_TARGET = 10;
@@ -291,7 +291,7 @@ namespace AlsaVik
 
         public static void WritePort(xBitStream bits, uint value)
         {
-            bits.Write(value, (uint)MAX_PORT);
+            bits.Write(value, MAX_PORT);
         }
 
         public static void WriteClientId(xBitStream bits, uint value)
@@ -306,12 +306,12 @@ namespace AlsaVik
 
         public static void WriteCharClass(xBitStream bits, byte value)
         {
-            bits.Write(value, (byte)4); // 4종류 클래스
+            bits.Write(value, (byte)xUserCharacter.eClass.MAX_CLASS); // 4종류 클래스
         }
 
         public static void WriteCharLevel(xBitStream bits, byte value)
         {
-            bits.Write(value, (byte)255);
+            bits.Write(value, (byte)xUserCharacter.MAX_CHARACTER_LEVEL);
         }
 
         public static void WriteAccountId(xBitStream bits, ulong value)
@@ -321,22 +321,22 @@ namespace AlsaVik
 
         public static void WriteChannelCount(xBitStream bits, byte value)
         {
-            bits.Write(value, (byte)128);
+            bits.Write(value, xChannel.MAX_CHANNEL);
         }
 
         public static void WriteChannelId(xBitStream bits, byte value)
         {
-            bits.Write(value, (byte)128);
+            bits.Write(value, xChannel.MAX_CHANNEL_ID);
         }
 
         public static void WriteChannelUserCount(xBitStream bits, ushort value)
         {
-            bits.Write(value, (ushort)10000);
+            bits.Write(value, xChannel.MAX_CHANNEL_USER);
         }
 
         public static void WritePartyCount(xBitStream bits, ushort value)
         {
-            bits.Write(value, (ushort)1024);
+            bits.Write(value, xParty.MAX_PARTY);
         }
 
         public static void WritePartyId(xBitStream bits, uint value)
@@ -346,42 +346,42 @@ namespace AlsaVik
 
         public static void WritePartyUserCount(xBitStream bits, byte value)
         {
-            bits.Write(value, (byte)3);
+            bits.Write(value, xParty.MAX_PARTY_USER);
         }
 
         public static void WriteStageCount(xBitStream bits, ushort value)
         {
-            bits.Write(value, (ushort)999);
+            bits.Write(value, xStage.MAX_STAGE);
         }
 
         public static void WriteStageId(xBitStream bits, uint value)
         {
-            bits.Write(value, 999999u);
+            bits.Write(value, xStage.MAX_STAGE_ID);
         }
 
         public static void WriteMonsterId(xBitStream bits, ushort value)
         {
-            bits.Write(value, (ushort)9999);
+            bits.Write(value, xMonster.MAX_MONSTER_ID);
         }
 
         public static void WriteMonsterInfoId(xBitStream bits, uint value)
         {
-            bits.Write(value, 99999u);
+            bits.Write(value, xMonster.MAX_MONSTER_INFO_ID);
         }
 
         public static void WriteTriggerId(xBitStream bits, ushort value)
         {
-            bits.Write(value, (ushort)999);
+            bits.Write(value, xTrigger.MAX_TRIGGER_ID);
         }
 
         public static void WriteSkillId(xBitStream bits, ushort value)
         {
-            bits.Write(value, (ushort)9999);
+            bits.Write(value, xUserSkill.MAX_SKILL_ID);
         }
 
         public static void WriteItemId(xBitStream bits, UInt64 value)
         {
-            bits.Write(value, ulong.MaxValue);
+            bits.Write(value, xUserItem.MAX_ITEM_ID);
         }
 
         public static void WriteItemInfoId(xBitStream bits, UInt32 value)
@@ -396,11 +396,9 @@ namespace AlsaVik
 
         public static void WriteStagePos(xBitStream bits, xVector3 pos)
         {
-            byte Bit = 2;
-
-            bits.Write(pos.x, 99999f, Bit);
-            bits.Write(pos.y, 99999f, Bit);
-            bits.Write(pos.z, 99999f, Bit);
+            bits.Write(pos.x, xStage.MAX_STAGE_POS, xStage.MAX_STAGE_POS_POINT);
+            bits.Write(pos.y, xStage.MAX_STAGE_POS, xStage.MAX_STAGE_POS_POINT);
+            bits.Write(pos.z, xStage.MAX_STAGE_POS, xStage.MAX_STAGE_POS_POINT);
         }
 
         public static void WriteDamage(xBitStream bits, uint value)
@@ -474,7 +472,7 @@ namespace AlsaVik
         public static byte ReadCharClass(xBitStream bits)
         {
             byte value;
-            bits.Read(out value, (byte)4);
+            bits.Read(out value, (byte)xUserCharacter.eClass.MAX_CLASS);
 
             return value;
         }
@@ -482,7 +480,7 @@ namespace AlsaVik
         public static byte ReadCharLevel(xBitStream bits)
         {
             byte value;
-            bits.Read(out value, (byte)255);
+            bits.Read(out value, (byte)xUserCharacter.MAX_CHARACTER_LEVEL);
 
             return value;
         }
@@ -498,7 +496,7 @@ namespace AlsaVik
         public static byte ReadChannelCount(xBitStream bits)
         {
             byte value;
-            bits.Read(out value, (byte)128);
+            bits.Read(out value, xChannel.MAX_CHANNEL);
 
             return value;
         }
@@ -506,7 +504,7 @@ namespace AlsaVik
         public static byte ReadChannelId(xBitStream bits)
         {
             byte value;
-            bits.Read(out value, (byte)128);
+            bits.Read(out value, xChannel.MAX_CHANNEL_ID);
 
             return value;
         }
@@ -514,7 +512,7 @@ namespace AlsaVik
         public static ushort ReadChannelUserCount(xBitStream bits)
         {
             ushort value;
-            bits.Read(out value, (ushort)10000);
+            bits.Read(out value, xChannel.MAX_CHANNEL_USER);
 
             return value;
         }
@@ -522,7 +520,7 @@ namespace AlsaVik
         public static ushort ReadPartyCount(xBitStream bits)
         {
             ushort value;
-            bits.Read(out value, (ushort)1024);
+            bits.Read(out value, xParty.MAX_PARTY);
 
             return value;
         }
@@ -538,7 +536,7 @@ namespace AlsaVik
         public static byte ReadPartyUserCount(xBitStream bits)
         {
             byte value;
-            bits.Read(out value, (byte)3);
+            bits.Read(out value, xParty.MAX_PARTY_USER);
 
             return value;
         }
@@ -546,7 +544,7 @@ namespace AlsaVik
         public static ushort ReadStageCount(xBitStream bits)
         {
             ushort value;
-            bits.Read(out value, (ushort)999);
+            bits.Read(out value, xStage.MAX_STAGE);
 
             return value;
         }
@@ -554,7 +552,7 @@ namespace AlsaVik
         public static uint ReadStageId(xBitStream bits)
         {
             uint value;
-            bits.Read(out value, 999999u);
+            bits.Read(out value, xStage.MAX_STAGE_ID);
 
             return value;
         }
@@ -562,7 +560,7 @@ namespace AlsaVik
         public static ushort ReadMonsterId(xBitStream bits)
         {
             ushort value;
-            bits.Read(out value, (ushort)9999);
+            bits.Read(out value, xMonster.MAX_MONSTER_ID);
 
             return value;
         }
@@ -570,7 +568,7 @@ namespace AlsaVik
         public static uint ReadMonsterInfoId(xBitStream bits)
         {
             uint value;
-            bits.Read(out value, 99999u);
+            bits.Read(out value, xMonster.MAX_MONSTER_INFO_ID);
 
             return value;
         }
@@ -578,7 +576,7 @@ namespace AlsaVik
         public static ushort ReadTriggerId(xBitStream bits)
         {
             ushort value;
-            bits.Read(out value, (ushort)999);
+            bits.Read(out value, xTrigger.MAX_TRIGGER_ID);
 
             return value;
         }
@@ -586,7 +584,7 @@ namespace AlsaVik
         public static ushort ReadSkillId(xBitStream bits)
         {
             ushort value;
-            bits.Read(out value, (ushort)9999);
+            bits.Read(out value, xUserSkill.MAX_SKILL_ID);
 
             return value;
         }
@@ -594,7 +592,7 @@ namespace AlsaVik
         public static UInt64 ReadItemId(xBitStream bits)
         {
             UInt64 value;
-            bits.Read(out value, ulong.MaxValue);
+            bits.Read(out value, xUserItem.MAX_ITEM_ID);
 
             return value;
         }
@@ -619,11 +617,10 @@ namespace AlsaVik
         public static xVector3 ReadStagePos(xBitStream bits)
         {
             xVector3 value = new xVector3();
-            byte Bit = 2;
 
-            bits.Read(out value.x, 99999f, Bit);
-            bits.Read(out value.y, 99999f, Bit);
-            bits.Read(out value.z, 99999f, Bit);
+            bits.Read(out value.x, xStage.MAX_STAGE_POS, xStage.MAX_STAGE_POS_POINT);
+            bits.Read(out value.y, xStage.MAX_STAGE_POS, xStage.MAX_STAGE_POS_POINT);
+            bits.Read(out value.z, xStage.MAX_STAGE_POS, xStage.MAX_STAGE_POS_POINT);
 
             return value;
         }
