@@ -92,7 +92,7 @@ namespace AlsaVik {
 		public static int BitSize (sbyte n) {
 			if (n == 0) {
 				return 1;
-			} else if (-128 == n) {
+			} else if (sbyte.MinValue == n) {
 				return 8;
 			}
 
@@ -129,7 +129,7 @@ namespace AlsaVik {
 		public static int BitSize (short n) {
 			if (n == 0) {
 				return 1;
-			} else if (-32768 == n) {
+			} else if (short.MinValue == n) {
 				return 16;
 			}
 
@@ -171,7 +171,7 @@ namespace AlsaVik {
 			while (n != 0)
 			{
 				count++;
-				n = (int)(n >> 1);
+				n = n >> 1;
 			}
 
 			return count;
@@ -205,7 +205,7 @@ namespace AlsaVik {
 			while (n != 0)
 			{
 				count++;
-				n = (long)(n >> 1);
+				n = n >> 1;
 			}
 
 			return count;

@@ -190,7 +190,7 @@ namespace AlsaVik
                     RequestSpeed.Last = stopWatch.Last;
                     RequestSpeed.Peak = Math.Max(RequestSpeed.Peak, stopWatch.Peak);
                     RequestSpeed.Min = Math.Min(RequestSpeed.Min, stopWatch.Min);
-                    RequestSpeed.Avg = (RequestSpeed.Avg * (double)(RequestSpeed.Count - 1) + stopWatch.Avg) / RequestSpeed.Count;
+                    RequestSpeed.Avg = (RequestSpeed.Avg * (RequestSpeed.Count - 1) + stopWatch.Avg) / RequestSpeed.Count;
                 }
 
                 if (readBytes > 0)

@@ -192,7 +192,7 @@ namespace AlsaVik
             // a compound final, using the space at c_lasts index 0 for any missing part. Example:
             // 닭 is 0xAC00 + 1773. 1773 / 588 = 3 (ㄷ), and the remainder 9 gives vowel 9 / 28 = 0
             // (ㅏ) and final 9 (ㄺ), which the switch splits into ㄹ and ㄱ, returning ㄷㅏㄹㄱ.
-            int iCode = (int)hangeul;
+            int iCode = hangeul;
 
             if (iCode < c_unicode_base || c_unicode_last < iCode)
             {

@@ -112,7 +112,7 @@ namespace AlsaVik
         Params.Add("e", AdminPassword);
         Params.Add("f", GameServerID);
         Params.Add("g", "start_time");
-        Params.Add("h", string.Format("{0}", '"') + xTime.GmtNow_ToString() + string.Format("{0}", '"'));
+        Params.Add("h", "\"" + xTime.GmtNow_ToString() + "\"");
         string[] Data = GetPostRequest(Params);
         if (Data != null)
         {
