@@ -335,14 +335,14 @@ namespace AlsaVik
             bool cutText = false;
             for (int i = 0; i < HTMLDoc.Length; i++)
             {
-                char StringCut = HTMLDoc[i];
-                if (StringCut == '<')
+                char letter = HTMLDoc[i];
+                if (letter == '<')
                 {
                     cutText = true;
                 }
                 else
                 {
-                    if (StringCut == '>')
+                    if (letter == '>')
                     {
                         cutText = false;
                     }
@@ -350,7 +350,7 @@ namespace AlsaVik
                     {
                         if (cutText == false)
                         {
-                            c[j] = StringCut;
+                            c[j] = letter;
                             j++;
                         }
                     }

@@ -208,29 +208,29 @@ namespace AlsaVik
             iCode %= 28;
             int iLast = iCode;
 
-            int L_START = 0;
+            int iLast2 = 0;
 
-            // Each compound final is replaced by its first consonant, and L_START takes the
+            // Each compound final is replaced by its first consonant, and iLast2 takes the
             // c_lasts index of its second; this is the reverse of MixLast.
             switch (iLast)
             {
-                case 3: iLast = 1; L_START = 19; break; // ㄳ -> ㄱ + ㅅ
-                case 5: iLast = 4; L_START = 22; break; // ㄵ -> ㄴ + ㅈ
-                case 6: iLast = 4; L_START = 27; break; // ㄶ -> ㄴ + ㅎ
-                case 9: iLast = 8; L_START = 1; break; // ㄺ -> ㄹ + ㄱ
-                case 10: iLast = 8; L_START = 16; break; // ㄻ -> ㄹ + ㅁ
-                case 11: iLast = 8; L_START = 17; break; // ㄼ -> ㄹ + ㅂ
-                case 12: iLast = 8; L_START = 19; break; // ㄽ -> ㄹ + ㅅ
-                case 13: iLast = 8; L_START = 25; break; // ㄾ -> ㄹ + ㅌ
-                case 14: iLast = 8; L_START = 26; break; // ㄿ -> ㄹ + ㅍ
-                case 15: iLast = 8; L_START = 27; break; // ㅀ -> ㄹ + ㅎ
-                case 18: iLast = 17; L_START = 19; break; // ㅄ -> ㅂ + ㅅ
+                case 3: iLast = 1; iLast2 = 19; break; // ㄳ -> ㄱ + ㅅ
+                case 5: iLast = 4; iLast2 = 22; break; // ㄵ -> ㄴ + ㅈ
+                case 6: iLast = 4; iLast2 = 27; break; // ㄶ -> ㄴ + ㅎ
+                case 9: iLast = 8; iLast2 = 1; break; // ㄺ -> ㄹ + ㄱ
+                case 10: iLast = 8; iLast2 = 16; break; // ㄻ -> ㄹ + ㅁ
+                case 11: iLast = 8; iLast2 = 17; break; // ㄼ -> ㄹ + ㅂ
+                case 12: iLast = 8; iLast2 = 19; break; // ㄽ -> ㄹ + ㅅ
+                case 13: iLast = 8; iLast2 = 25; break; // ㄾ -> ㄹ + ㅌ
+                case 14: iLast = 8; iLast2 = 26; break; // ㄿ -> ㄹ + ㅍ
+                case 15: iLast = 8; iLast2 = 27; break; // ㅀ -> ㄹ + ㅎ
+                case 18: iLast = 17; iLast2 = 19; break; // ㅄ -> ㅂ + ㅅ
             }
 
             return c_firsts.Substring(iFirst, 1)
                 + c_middles.Substring(iMiddle, 1)
                 + c_lasts.Substring(iLast, 1)
-                + c_lasts.Substring(L_START, 1);
+                + c_lasts.Substring(iLast2, 1);
         }
 
         // 한글을 합성한다.

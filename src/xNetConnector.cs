@@ -188,10 +188,10 @@ namespace AlsaVik
 		{
 			try
 			{
-				int millseconds = Math.Min(33, (int)(GameClient.UpdateFreq * 1000d));
+				int milliseconds = Math.Min(33, (int)(GameClient.UpdateFreq * 1000d));
 				while (GameClient.Connected == true)
 				{
-					Thread.Sleep(millseconds);
+					Thread.Sleep(milliseconds);
 					if (GameClient.Update(xTime.Now()) == false)
 						GameClient.OnDisconnect();
 				}

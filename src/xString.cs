@@ -39,52 +39,52 @@ namespace AlsaVik
                 }
                 else
                 {
-                    var v1 = v.GetType();
-                    if (v1 == typeof(xString))
+                    var type = v.GetType();
+                    if (type == typeof(xString))
                     {
                         sb.Append(((xString)v).Builder.ToString());
                     }
-                    else if (v1 == typeof(string))
+                    else if (type == typeof(string))
                     {
                         sb.Append((string)v);
                     }
-                    else if (v1 == typeof(char))
+                    else if (type == typeof(char))
                     {
                         sb.Append((char)v);
                     }
-                    else if (v1 == typeof(int))
+                    else if (type == typeof(int))
                     {
                         sb.Append((int)v);
                     }
-                    else if (v1 == typeof(uint))
+                    else if (type == typeof(uint))
                     {
                         sb.Append((uint)v);
                     }
-                    else if (v1 == typeof(long))
+                    else if (type == typeof(long))
                     {
                         sb.Append((long)v);
                     }
-                    else if (v1 == typeof(ulong))
+                    else if (type == typeof(ulong))
                     {
                         sb.Append((ulong)v);
                     }
-                    else if (v1 == typeof(float))
+                    else if (type == typeof(float))
                     {
                         sb.Append((float)v);
                     }
-                    else if (v1 == typeof(double))
+                    else if (type == typeof(double))
                     {
                         sb.Append((double)v);
                     }
-                    else if (v1 == typeof(byte))
+                    else if (type == typeof(byte))
                     {
                         sb.Append((byte)v);
                     }
-                    else if (v1 == typeof(short))
+                    else if (type == typeof(short))
                     {
                         sb.Append((short)v);
                     }
-                    else if (v1 == typeof(ushort))
+                    else if (type == typeof(ushort))
                     {
                         sb.Append((ushort)v);
                     }
@@ -222,52 +222,52 @@ namespace AlsaVik
                 }
                 else
                 {
-                    var v1 = v.GetType();
-                    if (v1 == typeof(xString))
+                    var type = v.GetType();
+                    if (type == typeof(xString))
                     {
                         Builder.Append(((xString)v).Builder.ToString());
                     }
-                    else if (v1 == typeof(string))
+                    else if (type == typeof(string))
                     {
                         Builder.Append((string)v);
                     }
-                    else if (v1 == typeof(char))
+                    else if (type == typeof(char))
                     {
                         Builder.Append((char)v);
                     }
-                    else if (v1 == typeof(int))
+                    else if (type == typeof(int))
                     {
                         Builder.Append((int)v);
                     }
-                    else if (v1 == typeof(uint))
+                    else if (type == typeof(uint))
                     {
                         Builder.Append((uint)v);
                     }
-                    else if (v1 == typeof(long))
+                    else if (type == typeof(long))
                     {
                         Builder.Append((long)v);
                     }
-                    else if (v1 == typeof(ulong))
+                    else if (type == typeof(ulong))
                     {
                         Builder.Append((ulong)v);
                     }
-                    else if (v1 == typeof(float))
+                    else if (type == typeof(float))
                     {
                         Builder.Append((float)v);
                     }
-                    else if (v1 == typeof(double))
+                    else if (type == typeof(double))
                     {
                         Builder.Append((double)v);
                     }
-                    else if (v1 == typeof(byte))
+                    else if (type == typeof(byte))
                     {
                         Builder.Append((byte)v);
                     }
-                    else if (v1 == typeof(short))
+                    else if (type == typeof(short))
                     {
                         Builder.Append((short)v);
                     }
-                    else if (v1 == typeof(ushort))
+                    else if (type == typeof(ushort))
                     {
                         Builder.Append((ushort)v);
                     }

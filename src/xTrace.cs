@@ -250,14 +250,14 @@ namespace AlsaVik
 			GC.SuppressFinalize(this);
 		}
 
-		protected virtual void Dispose(bool maniged)
+		protected virtual void Dispose(bool disposing)
 		{
 			if (IsDispose == true)
 				return;
 
 			try
 			{
-				if (maniged == true)
+				if (disposing == true)
 				{ 
 					int thread_id = Thread.CurrentThread.ManagedThreadId;
 
