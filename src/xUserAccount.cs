@@ -55,7 +55,7 @@ namespace AlsaVik
                     Characters.TryGetValue(ActiveCharID, out UserChar);
                     return UserChar;
                 }
-                catch (Exception exception)
+                catch (Exception)
                 {
                     return null;
                 }

@@ -98,11 +98,6 @@ namespace AlsaVik
             }
             catch (WebException ex)
             {
-                if (ex.Response is HttpWebResponse)
-                {
-                    var responseCode = (ex.Response as HttpWebResponse).StatusCode;
-                }
-
                 throw ex;
             }
             finally
