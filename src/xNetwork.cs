@@ -175,8 +175,8 @@ namespace AlsaVik
         // 크립토그램
         static private string s_data_iv_hex = "0123456789ABCDEF";
         static private string s_data_key_hex = "0123456789ABCDEF0123456789ABCDEF";
-        static private byte[] s_data_iv = new byte[16];
-        static private byte[] s_data_key = new byte[32];
+        static private byte[] s_data_iv = new byte[xCryptogram.SIZE_IV];
+        static private byte[] s_data_key = new byte[xCryptogram.SIZE_KEY];
         static public void SetCryptogram(string data_iv, string data_key)
         {
             s_data_iv_hex = data_iv;
@@ -192,8 +192,8 @@ namespace AlsaVik
         // 데이터 스트림 암호화
         private string m_data_iv_hex = "0123456789ABCDEF";
         private string m_data_key_hex = "0123456789ABCDEF0123456789ABCDEF";
-        private byte[] m_data_iv = new byte[16];
-        private byte[] m_data_key = new byte[32];
+        private byte[] m_data_iv = new byte[xCryptogram.SIZE_IV];
+        private byte[] m_data_key = new byte[xCryptogram.SIZE_KEY];
         public void SetDataCryptogram(string data_iv, string data_key)
         {
             m_data_iv_hex = data_iv;
