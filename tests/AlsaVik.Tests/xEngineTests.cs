@@ -11,7 +11,6 @@ namespace AlsaVik.Tests
     {
     }
 
-    // U1
     public class xBitTests
     {
         [Fact]
@@ -53,7 +52,6 @@ namespace AlsaVik.Tests
         }
     }
 
-    // U2
     public class xCryptogramTests
     {
         private const string IV = "0123456789ABCDEF";
@@ -92,7 +90,6 @@ namespace AlsaVik.Tests
         }
     }
 
-    // U3
     public class xInputHangeulTests
     {
         private static xInputHangeul Type(string keys, xInputHangeul input = null)
@@ -156,7 +153,6 @@ namespace AlsaVik.Tests
         }
     }
 
-    // U4, U5
     public class xCollectionTests
     {
         [Fact]
@@ -204,7 +200,6 @@ namespace AlsaVik.Tests
         }
     }
 
-    // U6-U10
     public class xUtilityTests
     {
         [Fact]
@@ -295,7 +290,6 @@ namespace AlsaVik.Tests
         }
     }
 
-    // U11-U14
     public class xModelTests
     {
         [Fact]
@@ -374,7 +368,6 @@ namespace AlsaVik.Tests
         }
     }
 
-    // U15-U19
     [Collection("serial")]
     public class xSystemTests
     {

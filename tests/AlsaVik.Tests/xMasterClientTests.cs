@@ -9,7 +9,7 @@ using R = AlsaVik.xWebClient.eResultCode;
 
 namespace AlsaVik.Tests
 {
-    // M1-M17 : xMasterClient 와 마스터 서버 대역, H1-H6 : xHttpClient, xWebClient
+    // xMasterClient 와 마스터 서버 대역, xHttpClient, xWebClient
     public class xMasterClientTests
     {
         private static ushort FreePort()

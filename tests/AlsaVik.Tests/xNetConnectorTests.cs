@@ -6,7 +6,7 @@ using Xunit;
 
 namespace AlsaVik.Tests
 {
-    // G1-G12 : xNetConnector 와 실제 xClient, 루프백 위의 시험용 서버
+    // xNetConnector 와 실제 xClient, 루프백 위의 시험용 서버
     public class xNetConnectorTests : IDisposable
     {
         // 게임이 만드는 컴포넌트 (Reset 에서 UseCryptogram 설정, OnClose 기록)

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace AlsaVik.Tests
 {
-    // G13 : xNetwork 의 Write*/Read* 필드 코덱 (xBitStream)
+    // xNetwork 의 Write*/Read* 필드 코덱 (xBitStream)
     public class xNetworkCodecTests
     {
         private static xBitStream WriteAll(uint id, ushort count, byte level, ulong account, uint stage, string name, xVector3 pos)
